@@ -66,6 +66,7 @@ namespace PPTimer
 		private System.Windows.Forms.MenuItem menuItem15;
 		private System.Windows.Forms.MenuItem ChooseSoundMenuItem;
 		private DateTime start;
+		private TimeSpan chosenInterval;
 		private System.Windows.Forms.MenuItem StartMenuItem;
 		private bool paused = false;
 		SoundPlayer sp = new SoundPlayer();
@@ -901,8 +902,9 @@ namespace PPTimer
 								break;
 							case TimeoutMode.Restart:
 								this.start = DateTime.Now;
-								// Restart reuses the current interval, which after a pause is the
-								// shortened remainder.
+								// Restart counts down the chosen time again, also after a pause
+								// shortened the interval.
+								this.interval = this.chosenInterval;
 								this.timerMode = TimerMode.CountDown;
 								this.UpdateTime(this.interval);
 								break;
@@ -969,9 +971,11 @@ namespace PPTimer
 		}
 		private void SetTime(string time)
 		{
-			interval = ConvertTimeString(time);
+			interval = chosenInterval = ConvertTimeString(time);
 			Time.Text = time;
 			timer1.Enabled = false;
+			// A pause before the new time is set must not carry over, so Start counts it down.
+			paused = false;
 			timer1.Interval = 1000;
 			Time.Visible = true;
 			StartMenuItem.Enabled = true;

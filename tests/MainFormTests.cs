@@ -108,13 +108,21 @@ namespace PPTimer
 		private void ClickAnswering(string[] path, params Action<Form>[] answers)
 		{
 			int answered = 0;
+			Exception failure = null;
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 100;
 			timer.Tick += (sender, e) => {
 				foreach (Form open in new System.Collections.ArrayList(Application.OpenForms))
 					if (open != this.form && open.Visible && answered < answers.Length) {
 						timer.Stop();
-						answers[answered++](open);
+						try {
+							answers[answered++](open);
+						}
+						catch (Exception ex) {
+							failure = ex;
+							answered = answers.Length;
+							open.Close();
+						}
 						timer.Start();
 						return;
 					}
@@ -122,6 +130,8 @@ namespace PPTimer
 			timer.Start();
 			this.Click(path);
 			timer.Dispose();
+			if (failure != null)
+				throw failure;
 			Assert.Equal(answers.Length, answered);
 		}
 
@@ -209,6 +219,321 @@ namespace PPTimer
 				Assert.Matches(@"^Build \d+\.\d+\.\d+", ((AboutDialog)dialog).BuildLabel.Text);
 				Press(dialog, "OK");
 			});
+		}
+
+		[Fact]
+		public void StartCountsDown()
+		{
+			this.Open();
+			this.Click("Start");
+			Assert.True(Wait(3, () => this.Time.Text == "29:58"));
+			Assert.False(this.Item("Start").Enabled);
+			Assert.True(this.Item("Pause").Enabled);
+			Assert.True(this.Item("Hide until").Enabled);
+		}
+
+		[Fact]
+		public void PauseAndSpaceGoOnFromTheTimeLeft()
+		{
+			this.Open();
+			this.Space();
+			Assert.True(Wait(3, () => this.Time.Text != "30:00"));
+			this.Click("Pause");
+			string left = this.Time.Text;
+			Pump(1.5);
+			Assert.Equal(left, this.Time.Text);
+			Assert.True(this.Item("Start").Enabled);
+			this.Space();
+			Assert.True(Wait(3, () => this.Time.Text != left));
+			Assert.True(string.CompareOrdinal(this.Time.Text, left) < 0);
+			this.Space();
+			Assert.False(this.Item("Pause").Enabled);
+			left = this.Time.Text;
+			Pump(1.5);
+			Assert.Equal(left, this.Time.Text);
+			this.Click("Start");
+			Assert.True(Wait(3, () => this.Time.Text != left));
+			Assert.True(string.CompareOrdinal(this.Time.Text, left) < 0);
+		}
+
+		[Fact]
+		public void SetTimeStopsTheTimerAndShowsThatTime()
+		{
+			this.Open();
+			this.Click("Start");
+			Pump(1.2);
+			this.Click("Set time", "10:00");
+			Pump(1.5);
+			Assert.Equal("10:00", this.Time.Text);
+			Assert.True(this.Item("Start").Enabled);
+			Assert.False(this.Item("Pause").Enabled);
+		}
+
+		[Fact]
+		public void HideUntilMinimizesTheTimerUntilLessIsLeft()
+		{
+			this.Open("times", "1:02");
+			this.Click("Set time", "1:02");
+			this.Click("Start");
+			this.Click("Hide until", "1 minute remaining");
+			Assert.Equal(FormWindowState.Minimized, this.form.WindowState);
+			Pump(1.2);
+			Assert.Equal(FormWindowState.Minimized, this.form.WindowState);
+			Assert.True(Wait(4, () => this.form.WindowState == FormWindowState.Normal));
+			Assert.Equal("0:59", this.Time.Text);
+		}
+
+		[Fact]
+		public void TimeoutStopStopsInRedAtZero()
+		{
+			this.Open("times", "0:01");
+			this.Click("Set time", "0:01");
+			this.Click("Start");
+			Assert.True(Wait(4, () => this.Time.ForeColor == Color.Red));
+			Assert.Equal("0:00", this.Time.Text);
+			Pump(1.5);
+			Assert.Equal("0:00", this.Time.Text);
+			Assert.True(this.Time.Visible);
+		}
+
+		[Fact]
+		public void TimeoutBlinkBlinksInRedAndSetTimeThenCountsDown()
+		{
+			this.Open("times", "0:01,0:05");
+			this.Click("On timeout", "Blink");
+			Assert.True(this.Item("On timeout", "Blink").Checked);
+			Assert.False(this.Item("On timeout", "Stop").Checked);
+			this.Click("Set time", "0:01");
+			this.Click("Start");
+			Assert.True(Wait(4, () => !this.Time.Visible));
+			Assert.Equal(Color.Red, this.Time.ForeColor);
+			Assert.True(Wait(1, () => this.Time.Visible));
+			Assert.Equal("0:00", this.Time.Text);
+
+			// Space pauses the blinking; a time set then counts down when started.
+			this.Space();
+			this.Click("Set time", "0:05");
+			this.Space();
+			Assert.True(Wait(3, () => this.Time.Text != "0:05"));
+			Assert.True(this.Time.Visible);
+			Assert.Equal(Color.Black, this.Time.ForeColor);
+		}
+
+		[Fact]
+		public void TimeoutCountUpCountsUpInRed()
+		{
+			this.Open("times", "0:01");
+			this.Click("On timeout", "Count up");
+			this.Click("Set time", "0:01");
+			this.Click("Start");
+			Assert.True(Wait(4, () => this.Time.ForeColor == Color.Red));
+			Assert.True(Wait(3, () => this.Time.Text == "0:02"));
+		}
+
+		[Fact]
+		public void TimeoutRestartCountsDownFromTheSetTimeAgain()
+		{
+			this.Open("times", "0:03");
+			this.Click("On timeout", "Restart");
+			this.Click("Set time", "0:03");
+			this.Click("Start");
+			Assert.True(Wait(3, () => this.Time.Text != "0:03"));
+			this.Space();
+			this.Space();
+			Assert.True(Wait(5, () => this.Time.Text == "0:03"));
+			Assert.True(Wait(3, () => this.Time.Text != "0:03"));
+			Assert.NotEqual(Color.Red, this.Time.ForeColor);
+		}
+
+		[Fact]
+		public void PlaySoundSavesTheFileAndPlaysItAtTimeout()
+		{
+			string wav = Path.Combine(Path.GetTempPath(), "pptimer-test.wav");
+			using (BinaryWriter writer = new BinaryWriter(File.Create(wav))) {
+				writer.Write(System.Text.Encoding.ASCII.GetBytes("RIFF"));
+				writer.Write(36 + 800);
+				writer.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+				writer.Write(16);
+				writer.Write((short)1);
+				writer.Write((short)1);
+				writer.Write(8000);
+				writer.Write(8000);
+				writer.Write((short)1);
+				writer.Write((short)8);
+				writer.Write(System.Text.Encoding.ASCII.GetBytes("data"));
+				writer.Write(800);
+				writer.Write(new byte[800]);
+			}
+			this.Open("times", "0:01");
+			this.Click("On timeout", "No sound");
+			Assert.True(this.Item("On timeout", "No sound").Checked);
+			this.ClickAnswering(new string[] { "On timeout", "Play sound..." }, dialog => {
+				Find(dialog, c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown).Text = wav;
+				Press(dialog, "Open");
+			});
+			Assert.Equal(wav, Setting("timeoutSound"));
+			Assert.True(this.Item("On timeout", "Play sound...").Checked);
+			Assert.False(this.Item("On timeout", "No sound").Checked);
+
+			this.Reopen();
+			System.Media.SoundPlayer player = (System.Media.SoundPlayer)typeof(MainForm)
+				.GetField("sp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.form);
+			Assert.Equal("", player.SoundLocation);
+			this.Click("Set time", "0:01");
+			this.Click("Start");
+			Assert.True(Wait(4, () => this.Time.ForeColor == Color.Red));
+			Assert.Equal(wav, player.SoundLocation);
+		}
+
+		[Fact]
+		public void OpacityIsTheChosenOneOrFadesIntoIt()
+		{
+			this.Open("times", "0:05");
+			this.Click("Opacity", "25%");
+			Assert.Equal(0.25, this.form.Opacity);
+			Assert.True(this.Item("Opacity", "25%").Checked);
+			Assert.False(this.Item("Opacity", "75%").Checked);
+			Assert.Equal("0.25", Setting("opacity"));
+
+			this.Click("Opacity", "During countdown", "Fade into selected opacity");
+			Assert.False(this.Item("Opacity", "During countdown", "Selected opacity").Checked);
+			this.Click("Set time", "0:05");
+			this.Click("Start");
+			Assert.True(Wait(3, () => this.Time.Text != "0:05"));
+			double faded = this.form.Opacity;
+			Assert.InRange(faded, 0.01, 0.2);
+			Assert.True(Wait(3, () => this.form.Opacity > faded));
+			Assert.True(this.form.Opacity < 0.25);
+		}
+
+		[Fact]
+		public void FontPreviewsOnApplyKeepsOnOkAndTheWindowFits()
+		{
+			this.Open();
+			float size = this.Time.Font.Size;
+			this.ClickAnswering(new string[] { "Font..." }, dialog => {
+				ListBox sizes = (ListBox)Find(dialog, c => c is ListBox && size.ToString().Equals("" + ((ListBox)c).SelectedItem));
+				sizes.SelectedIndex = sizes.FindStringExact("72");
+				Press(dialog, "Apply");
+				Assert.Equal(72, this.Time.Font.Size);
+				Assert.EndsWith("|" + size + "|Regular", Setting("font"));
+				Press(dialog, "OK");
+			});
+			Assert.Equal(72, this.Time.Font.Size);
+			Assert.EndsWith("|72|Regular", Setting("font"));
+			Assert.Equal(this.form.Width - this.form.ClientSize.Width + this.Time.Width, this.form.Width);
+			Assert.Equal(this.Time.PreferredWidth, this.Time.Width);
+			Assert.Equal("Pocket Presentation Timer", this.form.Text);
+		}
+
+		[Fact]
+		public void AlwaysOnTopToggles()
+		{
+			this.Open();
+			this.Click("Always on top");
+			Assert.False(this.form.TopMost);
+			Assert.False(this.Item("Always on top").Checked);
+			Assert.Equal("False", Setting("alwaysOnTop"));
+			this.Click("Always on top");
+			Assert.True(this.form.TopMost);
+		}
+
+		[Fact]
+		public void HideBorderTogglesAndTheWindowFits()
+		{
+			this.Open();
+			this.Click("Hide border");
+			Assert.Equal(FormBorderStyle.None, this.form.FormBorderStyle);
+			Assert.True(this.Item("Hide border").Checked);
+			Assert.Equal(this.Time.Width, this.form.Width);
+			Assert.Equal("PPTimer", this.form.Text);
+			this.Click("Hide border");
+			Assert.Equal(FormBorderStyle.FixedToolWindow, this.form.FormBorderStyle);
+			Assert.True(this.form.Width > this.Time.Width);
+		}
+
+		[Fact]
+		public void DraggingTheTimeMovesTheWindowAndSavesIt()
+		{
+			this.Open();
+			Point start = this.form.Location;
+			MethodInfo mouseMove = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
+			mouseMove.Invoke(this.Time, new object[] { new MouseEventArgs(MouseButtons.Left, 0, 50, 30, 0) });
+			mouseMove.Invoke(this.Time, new object[] { new MouseEventArgs(MouseButtons.Left, 0, 20, 70, 0) });
+			Application.DoEvents();
+			Assert.Equal(new Point(start.X - 30, start.Y + 40), this.form.Location);
+			Assert.Equal((start.X - 30) + "," + (start.Y + 40), Setting("position"));
+		}
+
+		[Fact]
+		public void SettingsAreKeptAtTheNextStart()
+		{
+			this.Open();
+			this.Click("On timeout", "Count up");
+			this.Click("Opacity", "50%");
+			this.Click("Opacity", "During countdown", "Fade into selected opacity");
+			this.Click("Always on top");
+			this.Click("Hide border");
+			this.form.Location = new Point(100, 200);
+			this.Reopen();
+			Assert.True(this.Item("On timeout", "Count up").Checked);
+			Assert.False(this.Item("On timeout", "Stop").Checked);
+			Assert.True(this.Item("Opacity", "50%").Checked);
+			Assert.Equal(0.5, this.form.Opacity);
+			Assert.True(this.Item("Opacity", "During countdown", "Fade into selected opacity").Checked);
+			Assert.False(this.form.TopMost);
+			Assert.Equal(FormBorderStyle.None, this.form.FormBorderStyle);
+			Assert.Equal(new Point(100, 200), this.form.Location);
+
+			this.Open("position", "5000,5000");
+			Rectangle screen = Screen.PrimaryScreen.Bounds;
+			Assert.Equal(new Point(screen.Width - this.form.Width, screen.Height - this.form.Height), this.form.Location);
+		}
+
+		[Fact]
+		public void ExitCloses()
+		{
+			this.Open();
+			this.Click("Exit");
+			Assert.True(this.form.IsDisposed);
+		}
+
+		[Fact]
+		public void BadStoredTimesFallBackToTheDefaults()
+		{
+			string[] defaults = { "5:00", "10:00", "15:00", "20:00", "30:00", "45:00", "60:00", "-", "Edit times..." };
+			foreach (string times in new string[] { "1:00,1:5", "1:00,1000:00", "1:00,1:61", "1:00,x", string.Join(",", new string[21]).Replace(",", "1:00,") + "1:00" }) {
+				System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+				int messages = 0;
+				answer.Tick += (sender, e) => {
+					foreach (Form open in new System.Collections.ArrayList(Application.OpenForms))
+						if (open.GetType().FullName.Contains("MessageBox")) {
+							messages++;
+							Press(open, "OK");
+						}
+				};
+				answer.Start();
+				this.Open("times", times);
+				answer.Dispose();
+				Assert.Equal(1, messages);
+				Assert.Equal(defaults, this.SetTimeTexts());
+				Assert.Equal("05:00,10:00,15:00,20:00,30:00,45:00,60:00", Setting("times"));
+			}
+			this.Open("times", "4:60,999:59");
+			Assert.Equal(new string[] { "5:00", "999:59", "-", "Edit times..." }, this.SetTimeTexts());
+		}
+
+		[Fact]
+		public void EditorRefusesBadLinesAndTooManyAndReopens()
+		{
+			this.Open();
+			this.ClickAnswering(new string[] { "Set time", "Edit times..." },
+				Editor("1:00\r\n", "OK"), Message("OK"),
+				Editor("1:00\r\n12345678901234", "OK"), Message("OK"),
+				Editor(string.Join("\r\n", new string[21]).Replace("\r\n", "1:00\r\n") + "1:00", "OK"), Message("OK"),
+				Editor("1:00", "Cancel"));
+			Assert.Equal("05:00,10:00,15:00,20:00,30:00,45:00,60:00", Setting("times"));
+			Assert.Equal(9, this.Item("Set time").MenuItems.Count);
 		}
 	}
 }
