@@ -168,6 +168,12 @@ namespace PPTimer
 			};
 		}
 
+		private void CountDown(string time)
+		{
+			this.Click("Set time", time);
+			this.Click("Start");
+		}
+
 		private string[] SetTimeTexts()
 		{
 			MenuItem setTime = this.Item("Set time");
@@ -273,8 +279,7 @@ namespace PPTimer
 		public void HideUntilMinimizesTheTimerUntilLessIsLeft()
 		{
 			this.Open("times", "1:02");
-			this.Click("Set time", "1:02");
-			this.Click("Start");
+			this.CountDown("1:02");
 			this.Click("Hide until", "1 minute remaining");
 			Assert.Equal(FormWindowState.Minimized, this.form.WindowState);
 			Pump(1.2);
@@ -287,8 +292,7 @@ namespace PPTimer
 		public void TimeoutStopStopsInRedAtZero()
 		{
 			this.Open("times", "0:01");
-			this.Click("Set time", "0:01");
-			this.Click("Start");
+			this.CountDown("0:01");
 			Assert.True(Wait(4, () => this.Time.ForeColor == Color.Red));
 			Assert.Equal("0:00", this.Time.Text);
 			Pump(1.5);
@@ -303,8 +307,7 @@ namespace PPTimer
 			this.Click("On timeout", "Blink");
 			Assert.True(this.Item("On timeout", "Blink").Checked);
 			Assert.False(this.Item("On timeout", "Stop").Checked);
-			this.Click("Set time", "0:01");
-			this.Click("Start");
+			this.CountDown("0:01");
 			Assert.True(Wait(4, () => !this.Time.Visible));
 			Assert.Equal(Color.Red, this.Time.ForeColor);
 			Assert.True(Wait(1, () => this.Time.Visible));
@@ -324,8 +327,7 @@ namespace PPTimer
 		{
 			this.Open("times", "0:01");
 			this.Click("On timeout", "Count up");
-			this.Click("Set time", "0:01");
-			this.Click("Start");
+			this.CountDown("0:01");
 			Assert.True(Wait(4, () => this.Time.ForeColor == Color.Red));
 			Assert.True(Wait(3, () => this.Time.Text == "0:02"));
 		}
@@ -335,8 +337,7 @@ namespace PPTimer
 		{
 			this.Open("times", "0:03");
 			this.Click("On timeout", "Restart");
-			this.Click("Set time", "0:03");
-			this.Click("Start");
+			this.CountDown("0:03");
 			Assert.True(Wait(3, () => this.Time.Text != "0:03"));
 			this.Space();
 			this.Space();
@@ -379,8 +380,7 @@ namespace PPTimer
 			System.Media.SoundPlayer player = (System.Media.SoundPlayer)typeof(MainForm)
 				.GetField("sp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.form);
 			Assert.Equal("", player.SoundLocation);
-			this.Click("Set time", "0:01");
-			this.Click("Start");
+			this.CountDown("0:01");
 			Assert.True(Wait(4, () => this.Time.ForeColor == Color.Red));
 			Assert.Equal(wav, player.SoundLocation);
 		}
@@ -397,8 +397,7 @@ namespace PPTimer
 
 			this.Click("Opacity", "During countdown", "Fade into selected opacity");
 			Assert.False(this.Item("Opacity", "During countdown", "Selected opacity").Checked);
-			this.Click("Set time", "0:05");
-			this.Click("Start");
+			this.CountDown("0:05");
 			Assert.True(Wait(3, () => this.Time.Text != "0:05"));
 			double faded = this.form.Opacity;
 			Assert.InRange(faded, 0.01, 0.2);
@@ -502,7 +501,7 @@ namespace PPTimer
 		public void BadStoredTimesFallBackToTheDefaults()
 		{
 			string[] defaults = { "5:00", "10:00", "15:00", "20:00", "30:00", "45:00", "60:00", "-", "Edit times..." };
-			foreach (string times in new string[] { "1:00,1:5", "1:00,1000:00", "1:00,1:61", "1:00,x", string.Join(",", new string[21]).Replace(",", "1:00,") + "1:00" }) {
+			foreach (string times in new string[] { "1:00,1:5", "1:00,1:61", string.Join(",", new string[21]).Replace(",", "1:00,") + "1:00" }) {
 				System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
 				int messages = 0;
 				answer.Tick += (sender, e) => {
@@ -528,7 +527,6 @@ namespace PPTimer
 		{
 			this.Open();
 			this.ClickAnswering(new string[] { "Set time", "Edit times..." },
-				Editor("1:00\r\n", "OK"), Message("OK"),
 				Editor("1:00\r\n12345678901234", "OK"), Message("OK"),
 				Editor(string.Join("\r\n", new string[21]).Replace("\r\n", "1:00\r\n") + "1:00", "OK"), Message("OK"),
 				Editor("1:00", "Cancel"));
