@@ -104,8 +104,13 @@ namespace PPTimer
 			Wait(seconds, () => false);
 		}
 
-		/// <summary>Clicks the menu item, and answers each modal dialog it opens in turn.</summary>
 		private void ClickAnswering(string[] path, params Action<Form>[] answers)
+		{
+			this.Answering(() => this.Click(path), answers);
+		}
+
+		/// <summary>Does the action, and answers each modal dialog it opens in turn.</summary>
+		private void Answering(Action action, params Action<Form>[] answers)
 		{
 			int answered = 0;
 			Exception failure = null;
@@ -113,13 +118,15 @@ namespace PPTimer
 			timer.Interval = 100;
 			timer.Tick += (sender, e) => {
 				foreach (Form open in new System.Collections.ArrayList(Application.OpenForms))
-					if (open != this.form && open.Visible && answered < answers.Length) {
+					if (open != this.form && open.Visible) {
 						timer.Stop();
 						try {
+							if (answered == answers.Length)
+								throw new Xunit.Sdk.XunitException("An unexpected dialog opened: " + open.GetType().FullName);
 							answers[answered++](open);
 						}
 						catch (Exception ex) {
-							failure = ex;
+							failure = failure ?? ex;
 							answered = answers.Length;
 							open.Close();
 						}
@@ -128,7 +135,7 @@ namespace PPTimer
 					}
 			};
 			timer.Start();
-			this.Click(path);
+			action();
 			timer.Dispose();
 			if (failure != null)
 				throw failure;
@@ -502,19 +509,7 @@ namespace PPTimer
 		{
 			string[] defaults = { "5:00", "10:00", "15:00", "20:00", "30:00", "45:00", "60:00", "-", "Edit times..." };
 			foreach (string times in new string[] { "1:00,1:5", "1:00,1:61", string.Join(",", new string[21]).Replace(",", "1:00,") + "1:00" }) {
-				System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
-				int messages = 0;
-				answer.Tick += (sender, e) => {
-					foreach (Form open in new System.Collections.ArrayList(Application.OpenForms))
-						if (open.GetType().FullName.Contains("MessageBox")) {
-							messages++;
-							Press(open, "OK");
-						}
-				};
-				answer.Start();
-				this.Open("times", times);
-				answer.Dispose();
-				Assert.Equal(1, messages);
+				this.Answering(() => this.Open("times", times), Message("OK"));
 				Assert.Equal(defaults, this.SetTimeTexts());
 				Assert.Equal("05:00,10:00,15:00,20:00,30:00,45:00,60:00", Setting("times"));
 			}
