@@ -315,10 +315,10 @@ namespace PPTimer
 		private string TimeoutSoundOption {
 			get {
 				string value = LoadConfigString("timeoutSound");
-				if (string.IsNullOrEmpty(value))
+				if (value == null)
 				{
-					// With no sound chosen, the system notify.wav is used if it exists; otherwise
-					// no sound plays.
+					// With no sound saved yet, the system notify.wav is used if it exists; otherwise
+					// no sound plays. An empty value is "No sound".
 					string file = Environment.SystemDirectory + @"\..\Media\notify.wav";
 					if (File.Exists(file))
 						return file;
@@ -897,6 +897,9 @@ namespace PPTimer
 								break;
 							case TimeoutMode.CountUp:
 								this.start = DateTime.Now;
+								// Counting up shows the time since start less the interval, which a
+								// pause shrinks by the time counted, so a resume goes on from it.
+								this.interval = TimeSpan.Zero;
 								this.Time.ForeColor = Color.Red;
 								this.timerMode = TimerMode.CountUp;
 								break;
@@ -929,7 +932,7 @@ namespace PPTimer
 					}
 					break;
 				case TimerMode.CountUp:
-					this.UpdateTime(DateTime.Now - this.start);
+					this.UpdateTime(DateTime.Now - this.start - this.interval);
 					break;
 				case TimerMode.Blink:
 					this.Time.Visible = !Time.Visible;

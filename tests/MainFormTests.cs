@@ -372,9 +372,19 @@ namespace PPTimer
 				writer.Write(800);
 				writer.Write(new byte[800]);
 			}
-			this.Open("times", "0:01");
-			this.Click("On timeout", "No sound");
+			// With the system notify.wav there, "No sound" is still kept at the next start.
+			string notify = Environment.SystemDirectory + @"\..\Media\notify.wav";
+			File.Copy(wav, notify);
+			try {
+				this.Open("times", "0:01");
+				this.Click("On timeout", "No sound");
+				this.Reopen();
+			}
+			finally {
+				File.Delete(notify);
+			}
 			Assert.True(this.Item("On timeout", "No sound").Checked);
+			Assert.Equal("", Setting("timeoutSound"));
 			this.ClickAnswering(new string[] { "On timeout", "Play sound..." }, dialog => {
 				Find(dialog, c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown).Text = wav;
 				Press(dialog, "Open");
