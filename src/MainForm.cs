@@ -46,7 +46,7 @@ namespace PPTimer
 		private System.Windows.Forms.MenuItem StopMenuItem;
 		private System.Windows.Forms.MenuItem BlinkMenuItem;
 		private System.Windows.Forms.MenuItem CountUpMenuItem;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem FontMenuItem;
 		private System.Windows.Forms.MenuItem menuItem10;
 		private System.Windows.Forms.MenuItem menuItem27;
 		private System.Windows.Forms.MenuItem HideBorderMenuItem;
@@ -515,7 +515,7 @@ namespace PPTimer
 			this.menuItem15 = new System.Windows.Forms.MenuItem();
 			this.ChooseSoundMenuItem = new System.Windows.Forms.MenuItem();
 			this.NoSoundMenuItem = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.FontMenuItem = new System.Windows.Forms.MenuItem();
 			this.AlwaysOnTopMenuItem = new System.Windows.Forms.MenuItem();
 			this.HideBorderMenuItem = new System.Windows.Forms.MenuItem();
 			this.menuItem12 = new System.Windows.Forms.MenuItem();
@@ -554,7 +554,7 @@ namespace PPTimer
             this.menuItem20,
             this.menuItem10,
             this.menuItem21,
-            this.menuItem1,
+            this.FontMenuItem,
             this.AlwaysOnTopMenuItem,
             this.HideBorderMenuItem,
             this.menuItem12,
@@ -763,11 +763,11 @@ namespace PPTimer
 			this.NoSoundMenuItem.Text = "&No sound";
 			this.NoSoundMenuItem.Click += new System.EventHandler(this.NoSoundMenuItem_Click);
 			// 
-			// menuItem1
+			// FontMenuItem
 			// 
-			this.menuItem1.Index = 7;
-			this.menuItem1.Text = "&Font...";
-			this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+			this.FontMenuItem.Index = 7;
+			this.FontMenuItem.Text = "&Font...";
+			this.FontMenuItem.Click += new System.EventHandler(this.FontMenuItem_Click);
 			// 
 			// AlwaysOnTopMenuItem
 			// 
@@ -796,7 +796,7 @@ namespace PPTimer
 			// 
 			this.ExitMenuItem.Index = 12;
 			this.ExitMenuItem.Text = "E&xit";
-			this.ExitMenuItem.Click += new System.EventHandler(this.menuItem2_Click);
+			this.ExitMenuItem.Click += new System.EventHandler(this.ExitMenuItem_Click);
 			// 
 			// timer1
 			// 
@@ -848,12 +848,12 @@ namespace PPTimer
 			Time.Font = fontDialog1.Font;
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void ExitMenuItem_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
 		}
 
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void FontMenuItem_Click(object sender, System.EventArgs e)
 		{
 			this.fontDialog1.Font = this.TimeFontOption;
 			if (fontDialog1.ShowDialog() != DialogResult.OK)
