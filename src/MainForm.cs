@@ -37,9 +37,9 @@ namespace PPTimer
 		private System.ComponentModel.IContainer components;
 		TimeSpan interval = new TimeSpan(0, 0, 30, 0, 0);
 		private System.Windows.Forms.MenuItem SetTimeMenuItem;
-		private System.Windows.Forms.MenuItem menuItem16;
-		private System.Windows.Forms.MenuItem menuItem18;
-		private System.Windows.Forms.MenuItem menuItem19;
+		private System.Windows.Forms.MenuItem HideUntil15MenuItem;
+		private System.Windows.Forms.MenuItem HideUntil5MenuItem;
+		private System.Windows.Forms.MenuItem HideUntil1MenuItem;
 		private System.Windows.Forms.MenuItem HideMenuItem;
 		private System.Windows.Forms.MenuItem menuItem20;
 		private System.Windows.Forms.MenuItem menuItem21;
@@ -74,8 +74,8 @@ namespace PPTimer
 		private System.Windows.Forms.MenuItem EditTimeSeparator;
 		private System.Windows.Forms.MenuItem EditTimesMenuItem;
 		private System.Windows.Forms.MenuItem PauseMenuItem;
-		private System.Windows.Forms.MenuItem menuItem3;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem HideUntil10MenuItem;
+		private System.Windows.Forms.MenuItem HideUntil30MenuItem;
 		private System.Windows.Forms.MenuItem AlwaysOnTopMenuItem;
 		private TimerMode timerMode;
 
@@ -491,11 +491,11 @@ namespace PPTimer
 			this.EditTimeSeparator = new System.Windows.Forms.MenuItem();
 			this.EditTimesMenuItem = new System.Windows.Forms.MenuItem();
 			this.HideMenuItem = new System.Windows.Forms.MenuItem();
-			this.menuItem19 = new System.Windows.Forms.MenuItem();
-			this.menuItem18 = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem16 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.HideUntil1MenuItem = new System.Windows.Forms.MenuItem();
+			this.HideUntil5MenuItem = new System.Windows.Forms.MenuItem();
+			this.HideUntil10MenuItem = new System.Windows.Forms.MenuItem();
+			this.HideUntil15MenuItem = new System.Windows.Forms.MenuItem();
+			this.HideUntil30MenuItem = new System.Windows.Forms.MenuItem();
 			this.menuItem20 = new System.Windows.Forms.MenuItem();
 			this.menuItem10 = new System.Windows.Forms.MenuItem();
 			this.Opacity100 = new System.Windows.Forms.MenuItem();
@@ -598,42 +598,42 @@ namespace PPTimer
 			this.HideMenuItem.Enabled = false;
 			this.HideMenuItem.Index = 3;
 			this.HideMenuItem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.menuItem19,
-            this.menuItem18,
-            this.menuItem3,
-            this.menuItem16,
-            this.menuItem4});
+            this.HideUntil1MenuItem,
+            this.HideUntil5MenuItem,
+            this.HideUntil10MenuItem,
+            this.HideUntil15MenuItem,
+            this.HideUntil30MenuItem});
 			this.HideMenuItem.Text = "&Hide until";
 			// 
-			// menuItem19
+			// HideUntil1MenuItem
 			// 
-			this.menuItem19.Index = 0;
-			this.menuItem19.Text = "1 minute remaining";
-			this.menuItem19.Click += new System.EventHandler(this.SetHideTime);
+			this.HideUntil1MenuItem.Index = 0;
+			this.HideUntil1MenuItem.Text = "1 minute remaining";
+			this.HideUntil1MenuItem.Click += new System.EventHandler(this.SetHideTime);
 			// 
-			// menuItem18
+			// HideUntil5MenuItem
 			// 
-			this.menuItem18.Index = 1;
-			this.menuItem18.Text = "5 minutes remaining";
-			this.menuItem18.Click += new System.EventHandler(this.SetHideTime);
+			this.HideUntil5MenuItem.Index = 1;
+			this.HideUntil5MenuItem.Text = "5 minutes remaining";
+			this.HideUntil5MenuItem.Click += new System.EventHandler(this.SetHideTime);
 			// 
-			// menuItem3
+			// HideUntil10MenuItem
 			// 
-			this.menuItem3.Index = 2;
-			this.menuItem3.Text = "10 minutes remaining";
-			this.menuItem3.Click += new System.EventHandler(this.SetHideTime);
+			this.HideUntil10MenuItem.Index = 2;
+			this.HideUntil10MenuItem.Text = "10 minutes remaining";
+			this.HideUntil10MenuItem.Click += new System.EventHandler(this.SetHideTime);
 			// 
-			// menuItem16
+			// HideUntil15MenuItem
 			// 
-			this.menuItem16.Index = 3;
-			this.menuItem16.Text = "15 minutes remaining";
-			this.menuItem16.Click += new System.EventHandler(this.SetHideTime);
+			this.HideUntil15MenuItem.Index = 3;
+			this.HideUntil15MenuItem.Text = "15 minutes remaining";
+			this.HideUntil15MenuItem.Click += new System.EventHandler(this.SetHideTime);
 			// 
-			// menuItem4
+			// HideUntil30MenuItem
 			// 
-			this.menuItem4.Index = 4;
-			this.menuItem4.Text = "30 minutes remaining";
-			this.menuItem4.Click += new System.EventHandler(this.SetHideTime);
+			this.HideUntil30MenuItem.Index = 4;
+			this.HideUntil30MenuItem.Text = "30 minutes remaining";
+			this.HideUntil30MenuItem.Click += new System.EventHandler(this.SetHideTime);
 			// 
 			// menuItem20
 			// 
