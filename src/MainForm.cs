@@ -41,14 +41,14 @@ namespace PPTimer
 		private System.Windows.Forms.MenuItem HideUntil5MenuItem;
 		private System.Windows.Forms.MenuItem HideUntil1MenuItem;
 		private System.Windows.Forms.MenuItem HideMenuItem;
-		private System.Windows.Forms.MenuItem menuItem20;
-		private System.Windows.Forms.MenuItem menuItem21;
+		private System.Windows.Forms.MenuItem OpacitySeparator;
+		private System.Windows.Forms.MenuItem TimeoutMenuItem;
 		private System.Windows.Forms.MenuItem StopMenuItem;
 		private System.Windows.Forms.MenuItem BlinkMenuItem;
 		private System.Windows.Forms.MenuItem CountUpMenuItem;
 		private System.Windows.Forms.MenuItem FontMenuItem;
-		private System.Windows.Forms.MenuItem menuItem10;
-		private System.Windows.Forms.MenuItem menuItem27;
+		private System.Windows.Forms.MenuItem OpacityMenuItem;
+		private System.Windows.Forms.MenuItem OpacityModeMenuItem;
 		private System.Windows.Forms.MenuItem HideBorderMenuItem;
 		private System.Windows.Forms.MenuItem Opacity100;
 		private System.Windows.Forms.MenuItem Opacity75;
@@ -59,11 +59,11 @@ namespace PPTimer
 		private System.Windows.Forms.MenuItem ConstantOpacity;
 		private System.Windows.Forms.MenuItem ProportionalOpacity;
 		private System.Windows.Forms.MenuItem AboutMenuItem;
-		private System.Windows.Forms.MenuItem menuItem12;
+		private System.Windows.Forms.MenuItem AboutSeparator;
 		private System.Windows.Forms.MenuItem RestartMenuItem;
 		TimeSpan hideTime = TimeSpan.Zero;
 		private System.Windows.Forms.OpenFileDialog openFileDialog;
-		private System.Windows.Forms.MenuItem menuItem15;
+		private System.Windows.Forms.MenuItem SoundSeparator;
 		private System.Windows.Forms.MenuItem ChooseSoundMenuItem;
 		private DateTime start;
 		private TimeSpan chosenInterval;
@@ -496,29 +496,29 @@ namespace PPTimer
 			this.HideUntil10MenuItem = new System.Windows.Forms.MenuItem();
 			this.HideUntil15MenuItem = new System.Windows.Forms.MenuItem();
 			this.HideUntil30MenuItem = new System.Windows.Forms.MenuItem();
-			this.menuItem20 = new System.Windows.Forms.MenuItem();
-			this.menuItem10 = new System.Windows.Forms.MenuItem();
+			this.OpacitySeparator = new System.Windows.Forms.MenuItem();
+			this.OpacityMenuItem = new System.Windows.Forms.MenuItem();
 			this.Opacity100 = new System.Windows.Forms.MenuItem();
 			this.Opacity75 = new System.Windows.Forms.MenuItem();
 			this.Opacity50 = new System.Windows.Forms.MenuItem();
 			this.Opacity25 = new System.Windows.Forms.MenuItem();
 			this.Opacity10 = new System.Windows.Forms.MenuItem();
 			this.Opacity5 = new System.Windows.Forms.MenuItem();
-			this.menuItem27 = new System.Windows.Forms.MenuItem();
+			this.OpacityModeMenuItem = new System.Windows.Forms.MenuItem();
 			this.ConstantOpacity = new System.Windows.Forms.MenuItem();
 			this.ProportionalOpacity = new System.Windows.Forms.MenuItem();
-			this.menuItem21 = new System.Windows.Forms.MenuItem();
+			this.TimeoutMenuItem = new System.Windows.Forms.MenuItem();
 			this.StopMenuItem = new System.Windows.Forms.MenuItem();
 			this.BlinkMenuItem = new System.Windows.Forms.MenuItem();
 			this.CountUpMenuItem = new System.Windows.Forms.MenuItem();
 			this.RestartMenuItem = new System.Windows.Forms.MenuItem();
-			this.menuItem15 = new System.Windows.Forms.MenuItem();
+			this.SoundSeparator = new System.Windows.Forms.MenuItem();
 			this.ChooseSoundMenuItem = new System.Windows.Forms.MenuItem();
 			this.NoSoundMenuItem = new System.Windows.Forms.MenuItem();
 			this.FontMenuItem = new System.Windows.Forms.MenuItem();
 			this.AlwaysOnTopMenuItem = new System.Windows.Forms.MenuItem();
 			this.HideBorderMenuItem = new System.Windows.Forms.MenuItem();
-			this.menuItem12 = new System.Windows.Forms.MenuItem();
+			this.AboutSeparator = new System.Windows.Forms.MenuItem();
 			this.AboutMenuItem = new System.Windows.Forms.MenuItem();
 			this.ExitMenuItem = new System.Windows.Forms.MenuItem();
 			this.timer1 = new System.Windows.Forms.Timer(this.components);
@@ -551,13 +551,13 @@ namespace PPTimer
             this.PauseMenuItem,
             this.SetTimeMenuItem,
             this.HideMenuItem,
-            this.menuItem20,
-            this.menuItem10,
-            this.menuItem21,
+            this.OpacitySeparator,
+            this.OpacityMenuItem,
+            this.TimeoutMenuItem,
             this.FontMenuItem,
             this.AlwaysOnTopMenuItem,
             this.HideBorderMenuItem,
-            this.menuItem12,
+            this.AboutSeparator,
             this.AboutMenuItem,
             this.ExitMenuItem});
 			// 
@@ -635,23 +635,23 @@ namespace PPTimer
 			this.HideUntil30MenuItem.Text = "30 minutes remaining";
 			this.HideUntil30MenuItem.Click += new System.EventHandler(this.SetHideTime);
 			// 
-			// menuItem20
+			// OpacitySeparator
 			// 
-			this.menuItem20.Index = 4;
-			this.menuItem20.Text = "-";
+			this.OpacitySeparator.Index = 4;
+			this.OpacitySeparator.Text = "-";
 			// 
-			// menuItem10
+			// OpacityMenuItem
 			// 
-			this.menuItem10.Index = 5;
-			this.menuItem10.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.OpacityMenuItem.Index = 5;
+			this.OpacityMenuItem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.Opacity100,
             this.Opacity75,
             this.Opacity50,
             this.Opacity25,
             this.Opacity10,
             this.Opacity5,
-            this.menuItem27});
-			this.menuItem10.Text = "&Opacity";
+            this.OpacityModeMenuItem});
+			this.OpacityMenuItem.Text = "&Opacity";
 			// 
 			// Opacity100
 			// 
@@ -689,13 +689,13 @@ namespace PPTimer
 			this.Opacity5.Text = "5%";
 			this.Opacity5.Click += new System.EventHandler(this.Opacity_Click);
 			// 
-			// menuItem27
+			// OpacityModeMenuItem
 			// 
-			this.menuItem27.Index = 6;
-			this.menuItem27.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.OpacityModeMenuItem.Index = 6;
+			this.OpacityModeMenuItem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.ConstantOpacity,
             this.ProportionalOpacity});
-			this.menuItem27.Text = "&During countdown";
+			this.OpacityModeMenuItem.Text = "&During countdown";
 			// 
 			// ConstantOpacity
 			// 
@@ -709,18 +709,18 @@ namespace PPTimer
 			this.ProportionalOpacity.Text = "&Fade into selected opacity";
 			this.ProportionalOpacity.Click += new System.EventHandler(this.ProportionalOpacity_Click);
 			// 
-			// menuItem21
+			// TimeoutMenuItem
 			// 
-			this.menuItem21.Index = 6;
-			this.menuItem21.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.TimeoutMenuItem.Index = 6;
+			this.TimeoutMenuItem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.StopMenuItem,
             this.BlinkMenuItem,
             this.CountUpMenuItem,
             this.RestartMenuItem,
-            this.menuItem15,
+            this.SoundSeparator,
             this.ChooseSoundMenuItem,
             this.NoSoundMenuItem});
-			this.menuItem21.Text = "O&n timeout";
+			this.TimeoutMenuItem.Text = "O&n timeout";
 			// 
 			// StopMenuItem
 			// 
@@ -746,10 +746,10 @@ namespace PPTimer
 			this.RestartMenuItem.Text = "&Restart";
 			this.RestartMenuItem.Click += new System.EventHandler(this.RestartMenuItem_Click);
 			// 
-			// menuItem15
+			// SoundSeparator
 			// 
-			this.menuItem15.Index = 4;
-			this.menuItem15.Text = "-";
+			this.SoundSeparator.Index = 4;
+			this.SoundSeparator.Text = "-";
 			// 
 			// ChooseSoundMenuItem
 			// 
@@ -781,10 +781,10 @@ namespace PPTimer
 			this.HideBorderMenuItem.Text = "&Hide border";
 			this.HideBorderMenuItem.Click += new System.EventHandler(this.HideBorderMenuItem_Click);
 			// 
-			// menuItem12
+			// AboutSeparator
 			// 
-			this.menuItem12.Index = 10;
-			this.menuItem12.Text = "-";
+			this.AboutSeparator.Index = 10;
+			this.AboutSeparator.Text = "-";
 			// 
 			// AboutMenuItem
 			// 
